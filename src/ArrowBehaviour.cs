@@ -1,0 +1,35 @@
+using UnityEngine;
+
+public class ArrowBehaviour : MonoBehaviour
+{
+    [SerializeField]
+    private float AnimationSpeed = 150.0f;
+    [SerializeField]
+    private float MovingDistance = 50.0f;
+    private int MovingDirection;
+    private float DistanceMoved;
+
+    void Start()
+    {
+        this.MovingDirection = 1;
+        this.DistanceMoved = 0.0f;
+    }
+
+    void Update ()
+    {
+        // Speed uses the fixed timestep, not the frame time, so the motion per frame is constant
+        // whatever the frame rate.
+        float distanceMoved = this.AnimationSpeed * Time.fixedDeltaTime * this.MovingDirection;
+
+        this.transform.localPosition += new Vector3(0.0f, distanceMoved);
+        this.DistanceMoved += distanceMoved;
+
+        // The arrow bobs back and forth, turning once it has moved MovingDistance in one
+        // direction.
+        if (Mathf.Abs(this.DistanceMoved) >= this.MovingDistance)
+        {
+            this.DistanceMoved = 0.0f;
+            this.MovingDirection *= -1;
+        }
+    }
+}
