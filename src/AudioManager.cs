@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Outfit7.Sdk.NativeInterface;
+using static Outfit7.Sdk.NativeInterface;
 using UnityEngine;
 using UnityEngine.UI;
 

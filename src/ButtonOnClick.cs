@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using UnityEngine.Serialization;
-using OldParty.Scripts.Utils;
-using Outfit7.O7MobileCore;
 using Outfit7.Sdk;
 
 /// <summary>

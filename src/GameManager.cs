@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using Outfit7.O7MobileCore;
-using Outfit7.RepurposingWrappers;
 using Outfit7.Sdk;
 
 /// <summary>

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Renrebex.Sdk;
+using Outfit7.Sdk;
 
 public class ScoreManager : MonoBehaviour
 {

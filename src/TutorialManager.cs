@@ -1,6 +1,5 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using Renrebex.Sdk;
+using Outfit7.Sdk;
 
 public class TutorialManager : MonoBehaviour
 {

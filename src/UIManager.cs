@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Renrebex.Sdk;
+using Outfit7.Sdk;
 
 public class UIManager : MonoBehaviour
 {
