@@ -124,9 +124,14 @@ namespace UnityEngine
         public float volume = 1;
         public List<AudioClip> oneShots = new List<AudioClip>();
         double samples;
+
+        bool playing;
         bool paused;
 
-        public bool isPlaying { get; private set; }
+        /// <summary>
+        /// False while paused.
+        /// </summary>
+        public bool isPlaying => playing && !paused;
 
         public int timeSamples
         {
@@ -136,13 +141,13 @@ namespace UnityEngine
 
         internal void Advance(float seconds)
         {
-            if (isPlaying && !paused)
+            if (isPlaying)
                 samples += seconds * 44100.0;
         }
 
         public void Play()
         {
-            isPlaying = true;
+            playing = true;
             paused = false;
         }
 
@@ -151,7 +156,7 @@ namespace UnityEngine
 
         public void Stop()
         {
-            isPlaying = false;
+            playing = false;
             paused = false;
             samples = 0;
         }
