@@ -358,10 +358,10 @@ public class GameScene
         s.AppendLine($"time {realTime:0.000} s, time scale {Time.timeScale}");
         UIManager ui = UIManager;
         GameObject[] canvases = { ui.mainMenuCanvas, ui.inGameCanvas, ui.pausedGameCanvas, ui.gameWonCanvas, ui.settingsCanvas, ui.calibrateCanvas, ui.calibrationDoneCanvas };
-        s.AppendLine("canvases: " + string.Join(", ", canvases.Where(c => c.activeSelf).Select(c => c.name)));
+        s.AppendLine("canvases: " + string.Join(", ", canvases.Where(c => c.activeSelf).Select(c => c.name)) + "; toggle " + Find("ToggleButton").GetComponent<Image>().sprite.name);
         foreach (Text text in Active<Text>())
             s.AppendLine($"  {text.gameObject.name}: {text.text.Replace("\n", " ")}");
-        string[] shown = { "Count3", "Count2", "Count1", "CountPress", "LeftArrow", "RightArrow", "IndicatorGlow", "CaptionPerfect", "CaptionGroovy", "CaptionTotally", "CaptionSweet" };
+        string[] shown = { "Count3", "Count2", "Count1", "CountPress", "LeftArrow", "RightArrow", "IndicatorGlow", "CaptionPerfect", "CaptionGroovy", "CaptionTotally", "CaptionSweet", "HomeButton", "RetryButton" };
         Color glow = Find("IndicatorGlow").GetComponent<Image>().color;
         Transform pool = Find("BarPool").transform;
         int bars = Enumerable.Range(0, pool.childCount).Count(i => pool.GetChild(i).gameObject.activeSelf);
