@@ -143,6 +143,7 @@ public class GameScene
         ui.ScoreCaptionTotally = Caption("CaptionTotally", captions);
         ui.ScoreCaptionSweet = Caption("CaptionSweet", captions);
         ui.glowTile = Host.Prefab("GlowTile");
+        ui.glowTile.tag = "GlowTile";
 
         IndicatorManager = Add<IndicatorManager>("IndicatorManager", inGame);
         GameObject indicator = UI("Indicator", IndicatorManager.gameObject);

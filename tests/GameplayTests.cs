@@ -32,6 +32,7 @@ public class GameplayTests : SceneTest
         float d = Scene.GameManager.distance;
         IEnumerable<double> beats = GameObject.FindGameObjectsWithTag("Enemy").Select(e => Math.Round(e.transform.position.x / d, 3)).OrderBy(x => x);
         Assert.Equal(new double[] { 8, 12, 16, 17, 18, 22, 24 }, beats);
+        Assert.Equal(new double[] { 7, 11, 15, 21 }, GameObject.FindGameObjectsWithTag("GlowTile").Select(t => Math.Round(t.transform.position.x / d, 3)).OrderBy(x => x));
         ToBeat(4);
         Assert.Equal(4 * d, Scene.Player.transform.position.x, 1);
         Assert.True(Scene.Camera.transform.position.x > 2.5f);
@@ -109,7 +110,7 @@ public class GameplayTests : SceneTest
         Assert.Equal(new[] { "orange", "blue", "orange", "blue", "orange", "blue" }, glows);
         float easy = BarTravelOverOneBeat();
         Do("Buttons ResetGame");
-        Assert.Equal(0, ActiveBars().Count());
+        Assert.Empty(ActiveBars());
         Do("Buttons ModeSelected", "Buttons PlayNewGameOnClick");
         Assert.True(BarTravelOverOneBeat() > easy);
     }

@@ -51,8 +51,19 @@ public abstract class SceneTest : IDisposable
     /// </summary>
     protected void ToBeat(float beat)
     {
-        while (Scene.AudioManager.GetMainTrackTimeSamples() < Math.Round(beat * 22050))
+        WaitFor(() => Scene.AudioManager.GetMainTrackTimeSamples() >= Math.Round(beat * 22050));
+    }
+
+    /// <summary>
+    /// Runs frames until the condition holds, failing after a minute.
+    /// </summary>
+    protected void WaitFor(Func<bool> condition)
+    {
+        for (int frame = 0; !condition(); frame++)
+        {
+            Assert.True(frame < 3600, "waited a minute");
             Scene.Wait(1f / 60f);
+        }
     }
 
     protected int Score => Scene.ScoreManager.GetScore();
@@ -63,7 +74,12 @@ public abstract class SceneTest : IDisposable
 
     protected bool Playing(string source) => Scene.Find(source).GetComponent<AudioSource>().isPlaying;
 
-    protected string[] Canvases() => Scene.Screen().Split('\n')[1].Split(';')[0].Substring(10).Split(", ");
+    protected string[] Canvases()
+    {
+        UIManager ui = Scene.UIManager;
+        GameObject[] all = { ui.mainMenuCanvas, ui.inGameCanvas, ui.pausedGameCanvas, ui.gameWonCanvas, ui.settingsCanvas, ui.calibrateCanvas, ui.calibrationDoneCanvas };
+        return all.Where(c => c.activeSelf).Select(c => c.name).ToArray();
+    }
 
     /// <summary>
     /// Easy level of single orange enemies, one wave every four beats from beat 8.
