@@ -70,8 +70,16 @@ public static class Program
         MethodInfo method = script?.GetType().GetMethod(words[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
         if (method == null)
             return "unknown method: " + words[0] + " " + words[1];
-        // Event triggers hand in their event data; the scripts don't read it.
-        method.Invoke(script, method.GetParameters().Select(p => (object)null).ToArray());
+        try
+        {
+            // Event triggers hand in their event data; the scripts don't read it.
+            method.Invoke(script, method.GetParameters().Select(p => (object)null).ToArray());
+        }
+        catch (TargetInvocationException e)
+        {
+            // As the engine does, the exception is reported and the game goes on.
+            return "exception in " + words[0] + " " + words[1] + ": " + e.InnerException.Message;
+        }
         return null;
     }
 }

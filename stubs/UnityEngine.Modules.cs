@@ -77,8 +77,9 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public Dictionary<string, object> parameters = new Dictionary<string, object>();
-        public HashSet<string> triggers = new HashSet<string>();
+        // Runtime state: a clone starts with its own.
+        [NonSerialized] public Dictionary<string, object> parameters = new Dictionary<string, object>();
+        [NonSerialized] public HashSet<string> triggers = new HashSet<string>();
         public float normalizedTime;
 
         public void SetTrigger(string name) => triggers.Add(name);
@@ -122,7 +123,7 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1;
-        public List<AudioClip> oneShots = new List<AudioClip>();
+        [NonSerialized] public List<AudioClip> oneShots = new List<AudioClip>();
         double samples;
 
         bool playing;
