@@ -25,7 +25,6 @@ public class GameScene
     GameObject segmentPrefab;
     NarrowScreensUIMan narrow;
     List<AudioSource> sources = new List<AudioSource>();
-    List<AudioClip> heard = new List<AudioClip>();
     float realTime;
 
     /// <summary>
@@ -284,7 +283,7 @@ public class GameScene
         GameObject go = ui ? UI(name, parent) : new GameObject(name);
         if (!ui)
             go.transform.SetParent(parent.transform, false);
-        return typeof(Transform).IsAssignableFrom(typeof(T)) ? go.GetComponent<T>() : go.AddComponent<T>();
+        return go.AddComponent<T>();
     }
 
     static T PrefabChild<T>(string name, GameObject prefab) where T : Component
