@@ -31,8 +31,6 @@ namespace UnityEngine
             currentVelocity = new Vector2(vx, vy);
             return result;
         }
-
-        public override string ToString() => $"({x:0.00}, {y:0.00})";
     }
 
     public struct Vector3
@@ -79,8 +77,6 @@ namespace UnityEngine
             currentVelocity = new Vector3(vx, vy, vz);
             return result;
         }
-
-        public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
     }
 
     public struct Quaternion

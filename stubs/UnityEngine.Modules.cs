@@ -42,11 +42,6 @@ namespace UnityEngine
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
             File.WriteAllLines(FilePath, prefs.Select(p => p.Key + "=" + p.Value));
         }
-
-        public static void DeleteAll()
-        {
-            File.Delete(FilePath);
-        }
     }
 
     public static class Application
