@@ -2,6 +2,7 @@
 // inspector would hold, the prefabs and the level data. Art and sounds are blank placeholders.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -137,7 +138,7 @@ public class GameScene
         ui.inGameScoreText = Add<Text>("ScoreText", inGame);
         Set(ui, "scoreAnim", ui.inGameScoreText.gameObject.AddComponent<Animator>());
         GameObject captions = UI("ScoreCaptions", inGame);
-        ui.ScoreCaptionPerfect = Add<Animation>("CaptionPerfect", captions).gameObject;
+        ui.ScoreCaptionPerfect = Caption("CaptionPerfect", captions).gameObject;
         ui.ScoreCaptionGroovy = Caption("CaptionGroovy", captions);
         ui.ScoreCaptionTotally = Caption("CaptionTotally", captions);
         ui.ScoreCaptionSweet = Caption("CaptionSweet", captions);
@@ -233,10 +234,13 @@ public class GameScene
         return canvas;
     }
 
+    /// <summary>
+    /// A caption image whose animation plays a blank one-second clip, so it ends by itself.
+    /// </summary>
     Image Caption(string name, GameObject parent)
     {
         Image image = Add<Image>(name, parent);
-        image.gameObject.AddComponent<Animation>();
+        image.gameObject.AddComponent<Animation>().clip = new AnimationClip { name = "CaptionClip", length = 1 };
         return image;
     }
 
@@ -372,7 +376,19 @@ public class GameScene
         s.AppendLine("music: " + string.Join(", ", sources.Where(a => a.isPlaying).Select(a => a.gameObject.name)));
         s.AppendLine("sounds: " + string.Join(", ", TakeSounds()));
         s.AppendLine($"sdk: splash {NativeInterface.SplashScreen.Progress}{(NativeInterface.SplashScreen.Hidden ? " hidden" : "")}, settings {(NativeInterface.AppSettings.SettingsShown ? "shown" : "not shown")}, sfx {(GameManager.O7VesselInterface.Application.GetSfxEnabled() ? "on" : "off")}");
-        s.Append($"player x {Player.transform.position.x:0.00}");
+        s.AppendLine($"player x {Player.transform.position.x:0.00}");
+        string segments = string.Join(" ", GameObject.FindGameObjectsWithTag("groundSegment").Select(g => g.transform.position.x).OrderBy(x => x).Select(Number));
+        s.AppendLine($"scenery: segments {segments}; parallax {Number(X("Parallax1"))} {Number(X("Parallax2"))}; menu background {Number(X("MenuBackground"))}; "
+            + $"glows {Number(Find("Glow1").transform.eulerAngles.z)} {Number(Find("Glow2").transform.eulerAngles.z)}");
+        RectTransform antImage = Find("AntImage").GetComponent<RectTransform>();
+        Vector2 pause = Find("PauseButton").GetComponent<RectTransform>().anchoredPosition;
+        string layout = NarrowScreensUIMan.UsingIPhoneX ? "iPhone X" : NarrowScreensUIMan.UsingS8 ? "S8" : "normal";
+        s.Append($"layout: {layout}; ant image {Number(antImage.sizeDelta.x)}x{Number(antImage.sizeDelta.y)} at {Number(antImage.localPosition.x)},{Number(antImage.localPosition.y)}; "
+            + $"pause button {Number(pause.x)},{Number(pause.y)}; ant model x {Number(Find("AntModel").transform.localPosition.x)}");
         return s.ToString();
     }
+
+    float X(string name) => Find(name).transform.position.x;
+
+    static string Number(float value) => value.ToString("0.#", CultureInfo.InvariantCulture);
 }

@@ -1,6 +1,7 @@
 // Engine stand-in: time, saved settings, audio, animation, camera, 2D triggers and the inspector
 // attributes of the Unity engine, as far as the game's scripts call them. Not the engine; the
-// players (Animator, Animation, ParticleSystem) only keep what was last set on them.
+// players (Animator, ParticleSystem) only keep what was last set on them, and an Animation only
+// times its clip.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -91,12 +92,30 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// With a clip, playing ends once the clip's length of scaled time has passed; without one it
+    /// plays until stopped.
+    /// </summary>
     public class Animation : Behaviour
     {
-        public bool isPlaying { get; private set; }
+        public AnimationClip clip;
+        bool playing;
+        float startedAt;
 
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public bool isPlaying => playing && (clip == null || Host.scaledTime - startedAt < clip.length);
+
+        public void Play()
+        {
+            playing = true;
+            startedAt = Host.scaledTime;
+        }
+
+        public void Stop() => playing = false;
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length;
     }
 
     public class ParticleSystem : Component
