@@ -17,9 +17,9 @@ public class ArrowBehaviour : MonoBehaviour
 
     void Update ()
     {
-        // Speed uses the fixed timestep, not the frame time, so the motion per frame is constant
-        // whatever the frame rate.
-        float distanceMoved = this.AnimationSpeed * Time.fixedDeltaTime * this.MovingDirection;
+        // Speed uses the unscaled frame time, so the arrow keeps the same pace whatever the frame
+        // rate and still moves while the tutorial has time paused.
+        float distanceMoved = this.AnimationSpeed * Time.unscaledDeltaTime * this.MovingDirection;
 
         this.transform.localPosition += new Vector3(0.0f, distanceMoved);
         this.DistanceMoved += distanceMoved;

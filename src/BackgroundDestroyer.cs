@@ -36,6 +36,11 @@ public class BackgroundDestroyer : MonoBehaviour
         OnLoad();
     }
 
+    void OnDestroy()
+    {
+        ButtonOnClick.OnReset -= OnReset;
+    }
+
     // Update is called once per frame
     void Update()
     {

@@ -27,6 +27,11 @@ public class Enemy : MonoBehaviour
         StartCoroutine("DelayAnimator", animModel);
     }
 
+    void OnDestroy()
+    {
+        GameManager.instance.OnEnemyHit -= HitEnemy;
+    }
+
     public AttackType GetAttackType()
     {
         return AttackType;

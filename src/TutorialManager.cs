@@ -130,6 +130,7 @@ public class TutorialManager : MonoBehaviour
         StartText_1.SetActive(false);
         StartText_2.SetActive(false);
         FinalText.SetActive(false);
+        TextTimer = -1.0f;
 
         // Hides whatever countdown image is still showing when the game resets.
         OnEndBeat();

@@ -22,6 +22,8 @@ public class parallaxScroll : MonoBehaviour
     public float smoothTime = .1f;
     private Vector3 velocity = Vector2.zero;
     public float parallaxScale = -.3f;
+    // Where the layer is heading; SmoothDamp eases towards it, and it keeps every frame's step.
+    float targetX;
 
     void Awake()
     {
@@ -43,6 +45,7 @@ public class parallaxScroll : MonoBehaviour
     void OnLoad()
     {
         cameraPreviousPosition = cam.transform.position;
+        targetX = transform.position.x;
 
         // Width comes from the RectTransform scaled by localScale.x, so the object needs a
         // RectTransform.
@@ -67,9 +70,10 @@ public class parallaxScroll : MonoBehaviour
         // Moves by a fraction of the camera's frame movement; with scale -0.3 and camera +1 unit
         // this layer shifts 0.3 left.
         float parallaxMove = (cam.transform.position.x - cameraPreviousPosition.x) * parallaxScale;
+        targetX += parallaxMove;
 
         Vector3 target = new Vector3(
-            transform.position.x + parallaxMove, 
+            targetX, 
             transform.position.y,
             transform.position.z);
 
@@ -89,6 +93,7 @@ public class parallaxScroll : MonoBehaviour
         if (bgRightEdge <= camLeftEdge)
         {
             float newPositionX = nextBg.transform.position.x + bgWidth;
+            targetX += newPositionX - transform.position.x;
             transform.position = new Vector3(newPositionX, transform.position.y, 0);                
         }
     }

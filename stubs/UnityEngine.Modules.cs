@@ -12,6 +12,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
         public static float fixedDeltaTime { get; } = 0.02f;
         public static float timeScale = 1;
     }

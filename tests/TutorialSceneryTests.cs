@@ -114,6 +114,7 @@ public class TutorialSceneryTests : SceneTest
         for (int frame = 0; frame < 1200; frame++)
         {
             float before = near.position.x;
+            float farBefore = far.position.x;
             Scene.Wait(1f / 60f);
             float cameraLeft = Scene.Camera.transform.position.x - halfWidth;
             Assert.True(near.position.x + 6 > cameraLeft - 0.5f);
@@ -121,7 +122,7 @@ public class TutorialSceneryTests : SceneTest
             {
                 wraps++;
                 Assert.True(before + 6 <= cameraLeft + 0.5f);
-                Assert.Equal(far.position.x + 12, near.position.x, 1);
+                Assert.Equal(farBefore + 12, near.position.x, 3);
             }
         }
         Assert.True(wraps >= 1);
