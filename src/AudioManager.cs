@@ -68,7 +68,7 @@ public class AudioManager : MonoBehaviour
     public AudioClip[] ScoreCaptionClipsSweet;
 
     private float beatLength;
-    private float beatOffsetTimeSamples;
+    private float beatOffsetTime;
 
     private bool loaded;
 
@@ -174,8 +174,8 @@ public class AudioManager : MonoBehaviour
     {
         // Samples per beat, e.g. 120 BPM gives 0.5 s times 44100 = 22050.
         beatLength = ((60f / BPM) * 44100f);
-        // Despite the name this is in seconds, e.g. 0.5 s times 0.1 = 0.05.
-        beatOffsetTimeSamples = ((beatLength / 44100f) * BeatOffsetFactor);
+        // In seconds, e.g. 0.5 s times 0.1 = 0.05.
+        beatOffsetTime = ((beatLength / 44100f) * BeatOffsetFactor);
 
         // Six events per beat: window start, beat, window end around the main beat, then the same
         // around the half beat. At 120 BPM and factor 0.1 they fall at 19845, 22050, 24255, 30870,
@@ -193,7 +193,7 @@ public class AudioManager : MonoBehaviour
 
     public float GetBeatOffset()
     {
-        return beatOffsetTimeSamples;
+        return beatOffsetTime;
     }
 
 
