@@ -49,7 +49,7 @@ public class PlayerController : MonoBehaviour
     {
         // The player starts shifted forward by the music latency, measured in beat distances.
         gameObject.transform.position += Vector3.right * GameManager.instance.distance * AudioManager.instance.GetMusicLatencyFactor();
-        AttackLerpTime = 1.0f * AudioManager.instance.GetBeatOffset();
+        AttackLerpTime = AudioManager.instance.GetBeatOffset();
         LerpTimer = 1.0f;
         // Speed covers one beat's distance per beat, e.g. distance 2 at 120 BPM is 2 / 0.5 = 4
         // units per second.
@@ -191,7 +191,7 @@ public class PlayerController : MonoBehaviour
     private void HandleInput(AttackType attackType)
     {
         // The track time is read before the checks so the timing reflects the moment of the press.
-        int currOffsetFromRightBeat = AudioManager.instance.GetMainTrackTimeSamples();
+        int timeSamplesOnButtonPress = AudioManager.instance.GetMainTrackTimeSamples();
 
         if (GameManager.instance.GetCurrentEnemy() == null)
         {
@@ -209,7 +209,7 @@ public class PlayerController : MonoBehaviour
         this.TargetAttackPosition = new Vector3(GameManager.instance.GetCurrentEnemy().transform.position.x, this.InitAttackPosition.y, this.InitAttackPosition.z);
 
         // If hit regardless of high or low
-        if (GameManager.instance.HitEnemy(attackType, currOffsetFromRightBeat))
+        if (GameManager.instance.HitEnemy(attackType, timeSamplesOnButtonPress))
         {
             this.LerpTimer = 0.0f;
 
