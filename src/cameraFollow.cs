@@ -54,22 +54,17 @@ public class cameraFollow : MonoBehaviour
     /// </summary>
     void TrackPlayer()
     {
-        float targetX = transform.position.x;
-
         Vector2 targetPos;
-        Vector2 curPos = (Vector2)transform.position;
         Vector2 target = new Vector2(transform.position.x, transform.position.y);
         Vector2 newPosition = new Vector2(player.position.x + cameraOffset, player.position.y);
             
         // Velocity is carried between frames by SmoothDamp; smoothTime of 0.3 means roughly that
         // lag behind the target.
         targetPos = Vector2.SmoothDamp(target, newPosition, ref velocity, smoothTime, Mathf.Infinity, Time.deltaTime);
-            
-        targetX = targetPos.x;
 
         // Y is forced to 0, so only the X of the damped position is used and the camera never
         // moves vertically.
-        transform.position = new Vector3(targetX, 0, transform.position.z);
+        transform.position = new Vector3(targetPos.x, 0, transform.position.z);
 
         
     }
