@@ -17,12 +17,12 @@ public class BuildSegment : MonoBehaviour
         // Random.Range with ints excludes the upper bound, so every index is valid; an empty array
         // throws.
         int randomIndex = Random.Range(0, (groundModule.Length));
-        GameObject spike = Instantiate(groundModule[randomIndex], new Vector3(transform.position.x, transform.position.y + groundPositionY, transform.position.z), Quaternion.identity);
-        spike.transform.parent = gameObject.transform;
+        GameObject ground = Instantiate(groundModule[randomIndex], new Vector3(transform.position.x, transform.position.y + groundPositionY, transform.position.z), Quaternion.identity);
+        ground.transform.parent = gameObject.transform;
 
         int randomIndex2 = Random.Range(0, (backgroundModule.Length));
-        GameObject spike2 = Instantiate(backgroundModule[randomIndex2], new Vector3(transform.position.x, transform.position.y + foreGroundPositionY, transform.position.z), Quaternion.identity);
-        spike2.transform.parent = gameObject.transform;
+        GameObject background = Instantiate(backgroundModule[randomIndex2], new Vector3(transform.position.x, transform.position.y + foreGroundPositionY, transform.position.z), Quaternion.identity);
+        background.transform.parent = gameObject.transform;
 
     }
 }
