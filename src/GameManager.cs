@@ -71,7 +71,7 @@ public class GameManager : MonoBehaviour
         ButtonOnClick.OnReset += OnReset;
 
         // 0 or a missing key means easy mode.
-        EasyModeON = PlayerPrefs.GetInt("DiscoAntDifficulty", 0) == 0 ? true : false;
+        EasyModeON = PlayerPrefs.GetInt("DiscoAntDifficulty", 0) == 0;
         O7VesselInterface = NativeInterface.Create();
     }
 

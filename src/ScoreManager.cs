@@ -176,8 +176,7 @@ public class ScoreManager : MonoBehaviour
         CurrWaveSumOfAccuracies = 0.0f;
         successfulClear = true;
 
-        // CurrentScore is set twice; the multiplier starts at 1 and is capped at 5 for this run.
-        CurrentScore = 0;
+        // The multiplier starts at 1 and is capped at 5 for this run.
         ScoreMultiplier = 1;
         MaxMultiplier = 5;
     }
